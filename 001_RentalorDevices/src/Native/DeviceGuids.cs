@@ -1,0 +1,28 @@
+using System;
+
+namespace Rentalor.Devices.Native
+{
+    /// <summary>
+    /// GUID-s for different types of devices
+    /// </summary>
+    public static class DeviceGuids
+    {
+        /// <summary>
+        /// Driver interface GUIDs for the Rentalor virtual mouse and keyboard.
+        /// </summary>
+        public static readonly Guid DevInterfacePimou = new Guid(1026261667, (short)2762, (short)19971, (byte)174, (byte)123, (byte)95, (byte)147, (byte)151, (byte)62, (byte)195, (byte)209);
+        public static readonly Guid DevInterfacePikbd = new Guid(1628719001u, (ushort)36628, (ushort)20195, (byte)189, (byte)32, (byte)252, (byte)240, (byte)231, (byte)151, (byte)124, (byte)76);
+
+        /// <summary>
+        /// Standard setup class GUIDs for mice and keyboards.
+        /// </summary>
+        public static readonly Guid MouseClass = new Guid("4d36e96f-e325-11ce-bfc1-08002be10318");
+        public static readonly Guid KeyboardClass = new Guid("4d36e96b-e325-11ce-bfc1-08002be10318");
+
+        /// <summary>
+        /// Standard device interface GUIDs that give the openable HID path.
+        /// </summary>
+        public static readonly Guid DevInterfaceMouse = new Guid("378DE44C-56EF-11D1-BC8C-00A0C91405DD");
+        public static readonly Guid DevInterfaceKeyboard = new Guid("884b96c3-56ef-11d1-bc8c-00a0c91405dd");
+    }
+}

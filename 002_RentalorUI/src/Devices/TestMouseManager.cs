@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Rentalor.Devices;
+using Rentalor.UI.Devices.Mice;
+
+namespace Rentalor.UI.Devices
+{
+	/// <summary>
+	/// Manager with two fake mice that have empty device info and default settings, for running
+	/// without the driver.
+	/// </summary>
+	internal class TestMouseManager : IMouseManager
+	{
+		public TestMouseManager()
+		{
+			Mice = new List<Mouse>() { new PhysicalMouse(new DeviceInfo(), new MouseSettings()), new PhysicalMouse(new DeviceInfo(), new MouseSettings()) };
+		}
+
+		public List<Mouse> Mice { get; set; }
+
+		public void Dispose()
+		{
+		}
+
+		public void Initialize()
+		{
+			foreach (var mouse in Mice)
+			{
+				// The test source is never assigned to mouse.InputSource, so the processor
+				// subscribes to whatever InputSource the mouse already holds.
+				var source = new TestMouseInputSource();
+				new MouseInputProcessor(mouse);
+				source.StartReadingAsync();
+			}
+		}
+	}
+}

@@ -1,0 +1,86 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using Caliburn.Micro;
+using Rentalor.UI.ViewModels.Messages;
+
+namespace Rentalor.UI.ViewModels
+{
+    internal class EditDeviceViewModel : Screen, IHandle<EditDeviceMessage>
+    {
+        /// <summary>
+        /// Starts true so that no selection events write into Device before the first Handle call
+        /// sets it.
+        /// </summary>
+        private bool isBusy = true;
+
+        private IEventAggregator EventAggregator { get; set; }
+
+        public ScreenSelectionViewModel ScreenSelection { get; set; }
+
+        public ColorSelectionViewModel ColorSelection { get; set; }
+
+        public Devices.Mice.Mouse Device { get; set; }
+
+        public EditDeviceViewModel(IEventAggregator eventAggregator)
+        {
+            EventAggregator = eventAggregator;
+            EventAggregator.Subscribe(this);
+            ScreenSelection = new ScreenSelectionViewModel();
+            ColorSelection = new ColorSelectionViewModel();
+            ColorSelection.PropertyChanged += ColorSelection_PropertyChanged;
+            ScreenSelection.PropertyChanged += ScreenSelection_PropertyChanged;
+        }
+
+        private void ScreenSelection_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // isBusy blocks writes while Handle pre-selects screens from the device's saved
+            // displays, so loading does not overwrite those settings mid-loop.
+            if (e.PropertyName == nameof(ScreenSelectionViewModel.SelectedDisplays) && !isBusy)
+            {
+                Device.Settings.SelectedDisplays = ScreenSelection.SelectedDisplays;
+            }
+        }
+
+        private void ColorSelection_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // Not guarded by isBusy: Handle's colour assignment writes back into Device.Settings.
+            // If no palette colour matches, SelectedColor becomes null and this dereference
+            // throws.
+            if (e.PropertyName == nameof(ColorSelectionViewModel.SelectedColor))
+            {
+                Device.Settings.CursorColor = ColorSelection.SelectedColor.Color;
+            }
+        }
+
+        public void Handle(EditDeviceMessage message)
+        {
+            isBusy = true;
+            Device = message.Device;
+            ColorSelection.SelectedColor = ColorSelection.Colors.Where(b => b.Color == Device.Settings.CursorColor).FirstOrDefault();
+            // Screens are only ever set to selected here; selections from a previously edited
+            // device are not cleared.
+            foreach (var settingsDisplay in Device.Settings.SelectedDisplays)
+            {
+                // Matches by screen bounds, so a saved display whose layout has changed is skipped
+                // silently.
+                var matchingScreen = ScreenSelection.AllScreens.Where(svm => svm.Bounds == settingsDisplay.Bounds).FirstOrDefault();
+                if (matchingScreen != null)
+                    matchingScreen.IsSelected = true;
+            }
+            isBusy = false;
+        }
+
+        public void GoBack()
+        {
+            App.Telemetry.TrackEvent("EditDeviceGoBackClicked");
+            EventAggregator.PublishOnUIThread(new DoneEditingDeviceMessage());
+        }
+
+        protected override void OnViewReady(object view)
+        {
+            App.Telemetry.TrackPageView(view.ToString());
+            base.OnViewReady(view);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Rentalor.UI.ViewModels.Messages
+{
+	/// <summary>
+	/// Marker message with no data, named for an installed update.
+	/// </summary>
+	class UpdateInstalledMessage
+	{
+	}
+}
