@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Rentalor.Common;
 using RestSharp;
 using RestSharp.Serializers;
+using RestSharp.Serialization.Json;
 
 namespace Rentalor.UI.Activation
 {

@@ -6,6 +6,7 @@ using System.Windows.Media;
 using Caliburn.Micro;
 using Rentalor.UI.Devices.Mice;
 using Rentalor.UI.Views;
+using Rentalor.UI.Win32;
 
 namespace Rentalor.UI.ViewModels
 {

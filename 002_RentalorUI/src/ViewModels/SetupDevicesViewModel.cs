@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 using Caliburn.Micro;
 using Rentalor.Common.Extensions;
 using Rentalor.Common.ViewModels;
-using Rentalor.UI.Setup;
+using Rentalor.UI.Win32;
 
 namespace Rentalor.UI.ViewModels
 {

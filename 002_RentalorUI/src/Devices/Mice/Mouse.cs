@@ -1,8 +1,8 @@
 using Caliburn.Micro;
 using Rentalor.Devices;
-using Rentalor.UI.Common;
+using Rentalor.Common;
 using Rentalor.UI.Devices.InputState;
-using Rentalor.UI.ViewModel;
+using Rentalor.UI.ViewModels;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32.SafeHandles;
 using System.IO;
+using Rentalor.UI.Win32;
 
 namespace Rentalor.UI.Devices.Mice
 {

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Threading;
 using Rentalor.Common;
+using Rentalor.UI.Win32;
 
 namespace Rentalor.UI.Devices.Mice
 {
