@@ -25,11 +25,10 @@ namespace Rentalor.UI.Devices
 		{
 			foreach (var mouse in Mice)
 			{
-				// The test source is never assigned to mouse.InputSource, so the processor
-				// subscribes to whatever InputSource the mouse already holds.
-				var source = new TestMouseInputSource();
+				// The test source becomes the mouse's InputSource, which the processor subscribes to.
+				mouse.InputSource = new TestMouseInputSource();
 				new MouseInputProcessor(mouse);
-				source.StartReadingAsync();
+				mouse.InputSource.StartReadingAsync();
 			}
 		}
 	}
