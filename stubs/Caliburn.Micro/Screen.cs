@@ -24,6 +24,7 @@ namespace Caliburn.Micro
 
     public class Screen : PropertyChangedBase, IScreen
     {
+        private static readonly object DefaultContext = new object();
         private readonly Dictionary<object, object> views = new Dictionary<object, object>();
         private string displayName;
 
@@ -87,7 +88,7 @@ namespace Caliburn.Micro
 
         public void AttachView(object view, object context = null)
         {
-            views[context ?? views] = view;
+            views[context ?? DefaultContext] = view;
             var element = view as FrameworkElement;
             if (element != null)
             {
@@ -112,7 +113,7 @@ namespace Caliburn.Micro
         public object GetView(object context = null)
         {
             object view;
-            return views.TryGetValue(context ?? views, out view) ? view : null;
+            return views.TryGetValue(context ?? DefaultContext, out view) ? view : null;
         }
 
         protected virtual void OnActivate()

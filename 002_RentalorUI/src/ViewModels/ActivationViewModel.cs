@@ -111,6 +111,7 @@ namespace Rentalor.UI.ViewModels
                 var license = LicenseStore.Retrieve();
                 ObfuscatedProductKey = license?.ObfuscatedProductKey;
                 IsProductActivated = ActivationService.IsLocallyActivated();
+                OfflineActivationRequestText = ActivationService.GenerateOfflineActivationRequestString();
             });
         }
 

@@ -58,15 +58,13 @@ namespace Rentalor.UI.ViewModels
             isBusy = true;
             Device = message.Device;
             ColorSelection.SelectedColor = ColorSelection.Colors.Where(b => b.Color == Device.Settings.CursorColor).FirstOrDefault();
-            // Screens are only ever set to selected here; selections from a previously edited
-            // device are not cleared.
-            foreach (var settingsDisplay in Device.Settings.SelectedDisplays)
+            // Every screen is set from the edited device's displays, so a previously edited
+            // device's selection does not carry over.
+            foreach (var screen in ScreenSelection.AllScreens)
             {
                 // Matches by screen bounds, so a saved display whose layout has changed is skipped
                 // silently.
-                var matchingScreen = ScreenSelection.AllScreens.Where(svm => svm.Bounds == settingsDisplay.Bounds).FirstOrDefault();
-                if (matchingScreen != null)
-                    matchingScreen.IsSelected = true;
+                screen.IsSelected = Device.Settings.SelectedDisplays.Any(settingsDisplay => settingsDisplay.Bounds == screen.Bounds);
             }
             isBusy = false;
         }
