@@ -28,27 +28,29 @@ namespace Rentalor.Stubs.LicenseServer
         }
 
         /// <summary>
-        /// Starts answering on 127.0.0.1 at the port; stop the listener to end it.
+        /// Starts answering on 127.0.0.1 at the port; close the listener to end it.
         /// </summary>
         public static HttpListener Start(int port)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    try
-                    {
-                        Answer(listener.GetContext());
-                    }
-                    catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
-                    {
-                    }
-                }
-            }) { IsBackground = true }.Start();
+            listener.BeginGetContext(OnRequest, listener);
             return listener;
+        }
+
+        private static void OnRequest(IAsyncResult result)
+        {
+            var listener = (HttpListener)result.AsyncState;
+            try
+            {
+                var context = listener.EndGetContext(result);
+                listener.BeginGetContext(OnRequest, listener);
+                Answer(context);
+            }
+            catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
+            {
+            }
         }
 
         private static void Answer(HttpListenerContext context)
