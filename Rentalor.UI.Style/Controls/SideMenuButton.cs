@@ -33,7 +33,8 @@ namespace Rentalor.UI.Style.Controls
             if ((bool)e.NewValue)
             {
                 button.Background = SystemColors.HighlightBrush;
-                foreach (var sibling in LogicalTreeHelper.GetChildren(button.Parent).OfType<SideMenuButton>().Where(b => b != button))
+                var siblings = button.Parent == null ? Enumerable.Empty<SideMenuButton>() : LogicalTreeHelper.GetChildren(button.Parent).OfType<SideMenuButton>();
+                foreach (var sibling in siblings.Where(b => b != button))
                 {
                     sibling.Selected = false;
                 }

@@ -52,10 +52,6 @@ namespace Caliburn.Micro
                 window.SetBinding(Window.TitleProperty, new Binding(nameof(IScreen.DisplayName)) { Source = rootModel });
             }
             View.Bind(rootModel, view, context);
-            if (!ReferenceEquals(window, view))
-            {
-                window.DataContext = rootModel;
-            }
 
             openWindows[rootModel] = window;
             window.Closed += (s, e) =>
