@@ -178,7 +178,7 @@ namespace Rentalor.Stubs.DriverTool
 
         private static int IndexOfKey(List<string> table, int device, string key)
         {
-            for (var i = device + 1, end = EndOfDevice(table, device); i < end; i++)
+            for (int i = device + 1, end = EndOfDevice(table, device); i < end; i++)
             {
                 if (table[i].StartsWith(key + " "))
                 {
