@@ -1,18 +1,19 @@
 using System.Collections.Generic;
+using System.Linq;
 using Rentalor.Devices;
 using Rentalor.UI.Devices.Mice;
 
 namespace Rentalor.UI.Devices
 {
 	/// <summary>
-	/// Manager with two fake mice that have empty device info and default settings, for running
-	/// without the driver.
+	/// Manager with two fake mice that have empty device info and settings spanning the PC's
+	/// displays, for running without the driver.
 	/// </summary>
 	internal class TestMouseManager : IMouseManager
 	{
 		public TestMouseManager()
 		{
-			Mice = new List<Mouse>() { new PhysicalMouse(new DeviceInfo(), new MouseSettings()), new PhysicalMouse(new DeviceInfo(), new MouseSettings()) };
+			Mice = new List<Mouse>() { new PhysicalMouse(new DeviceInfo(), new MouseSettings(Display.AllDisplays.ToList())), new PhysicalMouse(new DeviceInfo(), new MouseSettings(Display.AllDisplays.ToList())) };
 		}
 
 		public List<Mouse> Mice { get; set; }
