@@ -26,6 +26,12 @@ namespace Rentalor.Tests
             state.UpdateWithInputData(Key(VirtualKey.NUMLOCK, 0));
             Assert.False(state.IsKeyToggled(VirtualKey.NUMLOCK));
             Assert.False(state.IsKeyDown(VirtualKey.XBUTTON2));
+
+            var left = (VirtualKey)0x25; // VK_LEFT, an extended key
+            state.UpdateWithInputData(Key(left, KEYEVENTF.EXTENDEDKEY));
+            Assert.True(state.IsKeyDown(left) && state.IsKeyToggled(left));
+            state.UpdateWithInputData(Key(left, KEYEVENTF.EXTENDEDKEY | KEYEVENTF.KEYUP));
+            Assert.False(state.IsKeyDown(left));
         }
 
         [Fact]

@@ -96,13 +96,14 @@ namespace Rentalor.UI.Devices
 
         #region IDisposable
         /// <summary>
-        /// Stops every mouse's reader. Paired keyboard sources are not stopped here.
+        /// Stops every mouse's reader and its paired keyboard's.
         /// </summary>
         public void Dispose()
 		{
 			foreach(var mouse in Mice)
 			{
 				mouse.InputSource?.StopReading();
+				(mouse as PhysicalMouse)?.Keyboard?.InputSource?.StopReading();
 			}
 		}
 		#endregion

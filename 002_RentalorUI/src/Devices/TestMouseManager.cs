@@ -20,6 +20,11 @@ namespace Rentalor.UI.Devices
 
 		public void Dispose()
 		{
+			// The test sources' timers run until they are disposed.
+			foreach (var mouse in Mice)
+			{
+				(mouse.InputSource as TestMouseInputSource)?.Dispose();
+			}
 		}
 
 		public void Initialize()

@@ -28,9 +28,7 @@ namespace Rentalor.UI.ViewModels
         {
             Mouse = mouse;
             CursorColor = Mouse.Settings.CursorColor;
-            // Starts enabled regardless of settings; the settings value is only applied after the
-            // first settings change.
-            IsShadowEnabled = true;
+            IsShadowEnabled = Mouse.Settings.IsShadowEnabled;
 
             Mouse.PropertyChanged += Mouse_PropertyChanged;
             Mouse.Settings.PropertyChanged += Settings_PropertyChanged;

@@ -45,9 +45,8 @@ namespace Rentalor.UI.ViewModels
         private void ColorSelection_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Not guarded by isBusy: Handle's colour assignment writes back into Device.Settings.
-            // If no palette colour matches, SelectedColor becomes null and this dereference
-            // throws.
-            if (e.PropertyName == nameof(ColorSelectionViewModel.SelectedColor))
+            // If no palette colour matches, SelectedColor becomes null and the saved colour stays.
+            if (e.PropertyName == nameof(ColorSelectionViewModel.SelectedColor) && ColorSelection.SelectedColor != null)
             {
                 Device.Settings.CursorColor = ColorSelection.SelectedColor.Color;
             }

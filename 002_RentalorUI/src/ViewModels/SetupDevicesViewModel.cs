@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
@@ -66,11 +67,12 @@ namespace Rentalor.UI.ViewModels
 
             try
             {
-                // The relative path resolves against the current working directory, not against
-                // the executable's folder.
+                // DeviceSetup is started from, and in, this program's folder, where it finds
+                // Driver\, whatever the current working directory.
                 Process.Start(new ProcessStartInfo()
                 {
-                    FileName = ".\\DeviceSetup.exe",
+                    FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceSetup.exe"),
+                    WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                     Arguments = Config.SendUsageData ? "" : "--disableTelemetry"
                 });
                 // Shuts down only after Process.Start returns; if the launch throws, for example

@@ -129,9 +129,10 @@ namespace Rentalor.UI.Devices.InputState
             // Only the low byte of the virtual key is used as the index into the packed state.
             byte key = (byte)(short)data.wVk;
 
-            // A key is toggled by pressing and releasing it.
+            // A key is toggled by pressing and releasing it; a press is any event without KEYUP,
+            // an extended key's included.
             // IsKeyToggled() returns true for those keys that are currently toggled on.
-            if (data.dwFlags == 0)
+            if (!data.dwFlags.HasFlag(NativeEnums.KEYEVENTF.KEYUP))
             {
                 // Toggling only on the first press keeps auto-repeat key-downs from flipping the
                 // toggle again.

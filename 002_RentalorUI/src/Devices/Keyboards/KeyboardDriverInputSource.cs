@@ -51,8 +51,11 @@ namespace Rentalor.UI.Devices.Keyboards
                 // The driver must be attached before reading; the finally block detaches it when
                 // the loop ends.
                 if (!NativeMethods.IO.DeviceIoControl(hDevice, NativeMethods.IOCTL.PIKBD_ATTACH, IntPtr.Zero, 0, IntPtr.Zero, 0, out rx, IntPtr.Zero))
-                {                    
-                    Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+                {
+                    // The handle is closed first, so the device can be opened again.
+                    int hr = Marshal.GetHRForLastWin32Error();
+                    hDevice.Dispose();
+                    Marshal.ThrowExceptionForHR(hr);
                 }
 
                 int inputDataSize = Marshal.SizeOf<NativeStructs.KEYBOARD_INPUT_DATA>();
@@ -79,15 +82,20 @@ namespace Rentalor.UI.Devices.Keyboards
                                 // Pinned so record addresses stay fixed while each one is
                                 // marshalled out.
                                 GCHandle pinnedBufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-                                for (int i = 0; i < structsRead; i++)
+                                try
                                 {
-                                    NativeStructs.KEYBOARD_INPUT_DATA inputData = (NativeStructs.KEYBOARD_INPUT_DATA)Marshal.PtrToStructure(pinnedBufferHandle.AddrOfPinnedObject() + i * inputDataSize, typeof(NativeStructs.KEYBOARD_INPUT_DATA));
-                                    // Subscribers run on this read thread, one record at a time,
-                                    // before the next read.
-                                    OnInputAvailable(inputData);
+                                    for (int i = 0; i < structsRead; i++)
+                                    {
+                                        NativeStructs.KEYBOARD_INPUT_DATA inputData = (NativeStructs.KEYBOARD_INPUT_DATA)Marshal.PtrToStructure(pinnedBufferHandle.AddrOfPinnedObject() + i * inputDataSize, typeof(NativeStructs.KEYBOARD_INPUT_DATA));
+                                        // Subscribers run on this read thread, one record at a time,
+                                        // before the next read.
+                                        OnInputAvailable(inputData);
+                                    }
                                 }
-
-                                pinnedBufferHandle.Free();
+                                finally
+                                {
+                                    pinnedBufferHandle.Free();
+                                }
                             }
                             else
                             {

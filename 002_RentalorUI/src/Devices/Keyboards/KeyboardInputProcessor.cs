@@ -50,9 +50,14 @@ namespace Rentalor.UI.Devices.Keyboards
                         ["KeyboardDeviceInstanceId"] = keyboard.DeviceInfo.DeviceInstanceId
                     });
 
-                // Re-arms for another minute; after Dispose this call throws
-                // ObjectDisposedException.
-                metricsTimer.Change(reportTimeout, Timeout.Infinite);
+                // Re-arms for another minute, unless Dispose has run meanwhile.
+                try
+                {
+                    metricsTimer.Change(reportTimeout, Timeout.Infinite);
+                }
+                catch (System.ObjectDisposedException)
+                {
+                }
             }, null, reportTimeout, Timeout.Infinite);
         }
 

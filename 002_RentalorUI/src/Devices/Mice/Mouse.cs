@@ -31,9 +31,9 @@ namespace Rentalor.UI.Devices.Mice
             
             if (settings != null)
             {
-                // Centre uses only width and height, not the bounds' origin; for bounds 1920x1080
-                // the cursor starts at (960, 540).
-                CursorPosition = new Point(settings.CursorDisplayBounds.Width / 2, settings.CursorDisplayBounds.Height / 2);
+                // The centre of the display bounds; for bounds 1920x1080 at (1920, 0) the cursor
+                // starts at (2880, 540).
+                CursorPosition = new Point(settings.CursorDisplayBounds.X + settings.CursorDisplayBounds.Width / 2, settings.CursorDisplayBounds.Y + settings.CursorDisplayBounds.Height / 2);
             }
             else
             {

@@ -54,7 +54,10 @@ namespace Rentalor.UI.Devices.Mice
 					out dwBytesReturned,
 					IntPtr.Zero))
 				{
-					Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
+					// The handle is closed first, so the device can be opened again.
+					int hr = Marshal.GetHRForLastWin32Error();
+					hDevice.Dispose();
+					Marshal.ThrowExceptionForHR(hr);
 				}
 
 				// Read mouse input data packet from driver.
@@ -82,15 +85,21 @@ namespace Rentalor.UI.Devices.Mice
 
 							int numStructRead = (bytesRead / inputDataSize);
 							GCHandle pinnedBuffer = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-							for (int index = 0; index < numStructRead; index++)
+							try
 							{
-								NativeStructs.MOUSE_INPUT_DATA mid =
-									(NativeStructs.MOUSE_INPUT_DATA)Marshal.PtrToStructure(
-									pinnedBuffer.AddrOfPinnedObject() + (index * inputDataSize),
-									typeof(NativeStructs.MOUSE_INPUT_DATA));
-								OnInputAvailable(mid);
+								for (int index = 0; index < numStructRead; index++)
+								{
+									NativeStructs.MOUSE_INPUT_DATA mid =
+										(NativeStructs.MOUSE_INPUT_DATA)Marshal.PtrToStructure(
+										pinnedBuffer.AddrOfPinnedObject() + (index * inputDataSize),
+										typeof(NativeStructs.MOUSE_INPUT_DATA));
+									OnInputAvailable(mid);
+								}
 							}
-							pinnedBuffer.Free();
+							finally
+							{
+								pinnedBuffer.Free();
+							}
 						}
 					}
 					catch (Exception ex) when (ex is TaskCanceledException || ex is OperationCanceledException)

@@ -33,14 +33,14 @@ namespace Rentalor.UI.Devices.Mice
 			virtualScreenHeight = NativeMethods.GetSystemMetrics(NativeEnums.SystemMetric.SM_CYVIRTUALSCREEN);
 
 			// The array is pinned because SystemParametersInfo writes the three ints through a raw
-			// pointer. The handle is never freed, so the array stays pinned for the life of the
-			// process.
+			// pointer, and unpinned once it has.
 			GCHandle accelerationThresholdsHandle = GCHandle.Alloc(accelerationThresholds, GCHandleType.Pinned);
 			NativeMethods.SystemParametersInfo(
 				3, // SPI_GETMOUSE
 				0, // SPI_GETMOUSE returns pvParam array of three int (System.Int32) values x, y, z. x and y are the threshold levels used by the system to decide to perform mouse acceleration. z is the acceleration multiplier.
 				accelerationThresholdsHandle.AddrOfPinnedObject(),
 				NativeEnums.SPIF.None);
+			accelerationThresholdsHandle.Free();
 
 			MouseSynthesizer = new SymbiosisMouseInputSynthesizer(mouse);
 
@@ -52,7 +52,14 @@ namespace Rentalor.UI.Devices.Mice
 			{
 				App.Telemetry.TrackMetric("MouseProcessingTimeAverageMs", ProcessingDelayStatistics.Average, new Dictionary<string, string>() { { "MouseDeviceInstanceId", Mouse.DeviceInfo.DeviceInstanceId } });
 				App.Telemetry.TrackMetric("MouseProcessingTimeMaxMs", ProcessingDelayStatistics.Max, new Dictionary<string, string>() { { "MouseDeviceInstanceId", Mouse.DeviceInfo.DeviceInstanceId } });
-				metricsTimer.Change(reportTimeout, Timeout.Infinite);
+				// Re-arms for another minute, unless Dispose has run meanwhile.
+				try
+				{
+					metricsTimer.Change(reportTimeout, Timeout.Infinite);
+				}
+				catch (ObjectDisposedException)
+				{
+				}
 				return;
 			}, null, reportTimeout, Timeout.Infinite);
 			return;
@@ -162,8 +169,7 @@ namespace Rentalor.UI.Devices.Mice
 			// An X-button event is sent on its own, and the record is then reset. This is needed
 			// because mouseData can hold only one meaning per record, and the wheel delta uses the
 			// same field below.
-			if (((ushort)pmi.dwFlags & MouseButtons.MOUSE_XBUTTON1_DOWN) == MouseButtons.MOUSE_XBUTTON1_DOWN
-				|| ((ushort)pmi.dwFlags & MouseButtons.MOUSE_XBUTTON1_UP) == MouseButtons.MOUSE_XBUTTON1_UP)
+			if (pmi.dwFlags.HasFlag(NativeEnums.MOUSEEVENTF.XDOWN) || pmi.dwFlags.HasFlag(NativeEnums.MOUSEEVENTF.XUP))
 			{
 				onInputCallback(pmi);
 
@@ -182,8 +188,7 @@ namespace Rentalor.UI.Devices.Mice
 				pmi.dwFlags |= NativeEnums.MOUSEEVENTF.XUP;
 			}
 
-			if (((ushort)pmi.dwFlags & MouseButtons.MOUSE_XBUTTON2_DOWN) == MouseButtons.MOUSE_XBUTTON2_DOWN
-				|| ((ushort)pmi.dwFlags & MouseButtons.MOUSE_XBUTTON2_UP) == MouseButtons.MOUSE_XBUTTON2_UP)
+			if (pmi.dwFlags.HasFlag(NativeEnums.MOUSEEVENTF.XDOWN) || pmi.dwFlags.HasFlag(NativeEnums.MOUSEEVENTF.XUP))
 			{
 				onInputCallback(pmi);
 
