@@ -200,12 +200,13 @@ namespace Rentalor.Devices
                         uint parentId = 0;
                         // The interface is on a child devnode; the parent's instance id is what
                         // the factory needs to find the HID path and registry details.
-                        if (NativeMethods.CM.CM_Get_Parent(out parentId, data.devInst, 0) != NativeConst.CR_SUCCESS)
+                        int result = NativeMethods.CM.CM_Get_Parent(out parentId, data.devInst, 0);
+                        if (result != NativeConst.CR_SUCCESS)
                         {
-                            // something bad has occurred
-                            int err = Marshal.GetLastWin32Error();
-                            Log.Error($"EnumerateRentalorDevices CM_Get_Parent failed. Error Code {err}");
-                            throw new Win32Exception(err);
+                            // something bad has occurred; CM_ calls return their CONFIGRET code
+                            // and set no last error
+                            Log.Error($"EnumerateRentalorDevices CM_Get_Parent failed. CONFIGRET {result}");
+                            throw new Win32Exception($"CM_Get_Parent failed with CONFIGRET {result}");
                         }
 
                         string parentDeviceInstanceId = null;

@@ -16,13 +16,16 @@ namespace Rentalor.Tests
                   Hid("vid_1234&pid_0001\\1", MouseClass, MouseInterface, "1234 0001 Gaming Mouse", "Rentalor") +
                   Hid("vid_1234&pid_0002\\1", KeyboardClass, KeyboardInterface, "1234 0002") +
                   Hid("vid_1234&pid_0003\\1", HidClass, MouseInterface, "1234 0003 Consumer Control") +
-                  Hid("vid_1234&pid_0004\\1", MouseClass, MouseInterface, null));
+                  Hid("vid_1234&pid_0004\\1", MouseClass, MouseInterface, null) +
+                  Hid("vid_1234&pid_0005\\1", MouseClass, MouseInterface, "1234 0005 Maker Unknown", null));
 
             var devices = Enumerator().EnumerateAllDevices().ToList();
 
-            Assert.Equal(new[] { "Mouse", "Gaming Mouse", "Description of vid_1234&pid_0002\\1" }, devices.Select(d => d.FriendlyName));
-            Assert.Equal(new[] { DeviceType.Mouse, DeviceType.Mouse, DeviceType.Keyboard }, devices.Select(d => d.DeviceType).ToArray());
-            Assert.Equal(new[] { false, true, false }, devices.Select(d => d.IsRentalorDevice));
+            Assert.Equal(new[] { "Mouse", "Gaming Mouse", "Description of vid_1234&pid_0002\\1", "Maker Unknown" }, devices.Select(d => d.FriendlyName));
+            Assert.Equal(new[] { DeviceType.Mouse, DeviceType.Mouse, DeviceType.Keyboard, DeviceType.Mouse }, devices.Select(d => d.DeviceType).ToArray());
+            Assert.Equal(new[] { false, true, false, false }, devices.Select(d => d.IsRentalorDevice));
+            Assert.Null(devices[3].Manufacturer);
+            Assert.Equal("HID", devices[3].Enumerator);
             Assert.Equal("HID\\VID_046D&PID_C077\\1", devices[0].DeviceInstanceId);
             Assert.Equal("\\\\?\\HID#VID_046D&PID_C077\\1#" + MouseInterface.ToUpperInvariant(), devices[0].DevicePath);
             Assert.Equal("HID\\vid_046d&pid_c077\\1&REV_0100", devices[0].HardwareId);

@@ -33,6 +33,8 @@ namespace Rentalor.Devices.Native
 
         public const int ERROR_INSUFFICIENT_BUFFER = 122;
 
+        public const int ERROR_INVALID_DATA = 13;
+
         public const int RIM_TYPEHID = 2;
         public const int RIM_TYPEKEYBOARD = 1;
         public const int RIM_TYPEMOUSE = 0;

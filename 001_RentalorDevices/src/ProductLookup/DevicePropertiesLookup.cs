@@ -104,19 +104,24 @@ namespace Rentalor.Devices.ProductLookup
             }
             DeviceInfoData.cbSize = (uint)Marshal.SizeOf(DeviceInfoData);
 
-            // Get the properties of the first device in the set
-            if (NativeMethods.SetupDi.SetupDiEnumDeviceInfo(hDevInfo, 0, ref DeviceInfoData))
+            try
             {
-                properties.DeviceDescription = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC, hDevInfo, DeviceInfoData);
-                properties.Manufacturer = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_MFG, hDevInfo, DeviceInfoData);
-                properties.Enumerator = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_ENUMERATOR_NAME, hDevInfo, DeviceInfoData);
-                properties.ClassGuid = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASSGUID, hDevInfo, DeviceInfoData);
-                properties.Class = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS, hDevInfo, DeviceInfoData);
-                properties.HardwareId = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_HARDWAREID, hDevInfo, DeviceInfoData);
+                // Get the properties of the first device in the set
+                if (NativeMethods.SetupDi.SetupDiEnumDeviceInfo(hDevInfo, 0, ref DeviceInfoData))
+                {
+                    properties.DeviceDescription = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_DEVICEDESC, hDevInfo, DeviceInfoData);
+                    properties.Manufacturer = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_MFG, hDevInfo, DeviceInfoData);
+                    properties.Enumerator = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_ENUMERATOR_NAME, hDevInfo, DeviceInfoData);
+                    properties.ClassGuid = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASSGUID, hDevInfo, DeviceInfoData);
+                    properties.Class = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_CLASS, hDevInfo, DeviceInfoData);
+                    properties.HardwareId = this.GetStringRegistryProperty(SetupDiGetDeviceRegistryPropertyEnum.SPDRP_HARDWAREID, hDevInfo, DeviceInfoData);
+                }
             }
-
-            // Clean up the resources
-            NativeMethods.SetupDi.SetupDiDestroyDeviceInfoList(hDevInfo);
+            finally
+            {
+                // Clean up the resources
+                NativeMethods.SetupDi.SetupDiDestroyDeviceInfoList(hDevInfo);
+            }
 
             return properties;
         }
@@ -145,15 +150,18 @@ namespace Rentalor.Devices.ProductLookup
                 else
                 {
                     // something bad has occurred
+                    int err = Marshal.GetLastWin32Error();
                     if (propertyBuffer != IntPtr.Zero)
                     {
                         Marshal.FreeHGlobal(propertyBuffer);
                     }
-                    int err = Marshal.GetLastWin32Error();
                     Log.Warn($"SetupDiGetDeviceRegistryProperty failed for property {property}. Last Win32 Error: {err}");
-                    // Throws with the current last error rather than err, which the log has just
-                    // recorded.
-                    throw new Win32Exception();
+                    // A property that the device does not have is left null.
+                    if (err == NativeConst.ERROR_INVALID_DATA)
+                    {
+                        return null;
+                    }
+                    throw new Win32Exception(err);
                 }
             }
 
