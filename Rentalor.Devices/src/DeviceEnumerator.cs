@@ -141,16 +141,16 @@ namespace Rentalor.Devices
         {
             List<DeviceInfo> rentalorDevices = new List<DeviceInfo>();
 
-            Guid hidClass;
+            Guid driverInterfaceGuid;
             if (deviceType == DeviceType.Mouse)
             {
                 // Rentalor devices are found through their own driver interface GUIDs, not through
                 // the standard mouse and keyboard classes.
-                hidClass = DeviceGuids.DevInterfacePimou;
+                driverInterfaceGuid = DeviceGuids.DevInterfacePimou;
             }
             else if (deviceType == DeviceType.Keyboard)
             {
-                hidClass = DeviceGuids.DevInterfacePikbd;
+                driverInterfaceGuid = DeviceGuids.DevInterfacePikbd;
             }
             else
             {
@@ -158,7 +158,7 @@ namespace Rentalor.Devices
             }
 
             uint flags = NativeConst.DIGCF_PRESENT | NativeConst.DIGCF_DEVICEINTERFACE;
-            IntPtr hardwareDevInfo = NativeMethods.SetupDi.SetupDiGetClassDevs(ref hidClass, null, IntPtr.Zero, flags);
+            IntPtr hardwareDevInfo = NativeMethods.SetupDi.SetupDiGetClassDevs(ref driverInterfaceGuid, null, IntPtr.Zero, flags);
 
             if (hardwareDevInfo == NativeConst.INVALID_HANDLE_VALUE)
             {
@@ -219,7 +219,7 @@ namespace Rentalor.Devices
                             // Reuses memberIndex, which relies on device info entries and
                             // interface entries coming back in the same order in this interface
                             // set.
-                            deviceInfo.DriverInterfacePath = this.GetDriverInterfacePath(hardwareDevInfo, hidClass, memberIndex);
+                            deviceInfo.DriverInterfacePath = this.GetDriverInterfacePath(hardwareDevInfo, driverInterfaceGuid, memberIndex);
                             rentalorDevices.Add(deviceInfo);
                         }
                         catch (Exception e)

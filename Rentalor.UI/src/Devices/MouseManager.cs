@@ -62,9 +62,9 @@ namespace Rentalor.UI.Devices
 				// Once all keyboards are used, Current is expected to be null, so the mouse is
 				// added without a keyboard.
 				keyboardEnumerator.MoveNext();
-				var kbINfo = keyboardEnumerator.Current;
-				if (kbINfo != null) {
-					var keyboard = new PhysicalKeyboard(kbINfo, new KeyboardSettings());
+				var keyboardInfo = keyboardEnumerator.Current;
+				if (keyboardInfo != null) {
+					var keyboard = new PhysicalKeyboard(keyboardInfo, new KeyboardSettings());
 					keyboard.Mouse = mouse;
 					keyboard.InputSource = new KeyboardDriverInputSource(keyboard.DeviceInfo.DriverInterfacePath);
 					new KeyboardInputProcessor(keyboard);

@@ -11,11 +11,11 @@ namespace Rentalor.UI.ViewModels
         /// </summary>
         public MyDevicesListDesignViewModel()
         {
-            Caliburn.Micro.BindableCollection<Mouse> demoMeceList = new Caliburn.Micro.BindableCollection<Mouse>();
-            demoMeceList.Add(new PhysicalMouse(new Rentalor.Devices.DeviceInfo { Description = "Mouse 0" }, new MouseSettings { CursorColor = Colors.Red }));
-            demoMeceList.Add(new PhysicalMouse(new Rentalor.Devices.DeviceInfo { Description = "Mouse 1" }, new MouseSettings { CursorColor = Colors.Blue }));
-            demoMeceList.Add(new PhysicalMouse(new Rentalor.Devices.DeviceInfo { Description = "Mouse 2" }, new MouseSettings { CursorColor = Colors.Green }));
-            DeviceList = demoMeceList;
+            Caliburn.Micro.BindableCollection<Mouse> demoMiceList = new Caliburn.Micro.BindableCollection<Mouse>();
+            demoMiceList.Add(new PhysicalMouse(new Rentalor.Devices.DeviceInfo { Description = "Mouse 0" }, new MouseSettings { CursorColor = Colors.Red }));
+            demoMiceList.Add(new PhysicalMouse(new Rentalor.Devices.DeviceInfo { Description = "Mouse 1" }, new MouseSettings { CursorColor = Colors.Blue }));
+            demoMiceList.Add(new PhysicalMouse(new Rentalor.Devices.DeviceInfo { Description = "Mouse 2" }, new MouseSettings { CursorColor = Colors.Green }));
+            DeviceList = demoMiceList;
         }
 
         public Caliburn.Micro.IObservableCollection<Mouse> DeviceList { get; private set; }

@@ -90,19 +90,19 @@ namespace Rentalor.UI.Devices.Keyboards
             ProcessingTimes.Push(Stopwatch.ElapsedMilliseconds);
         }
         
-        void ConvertKeyboardInputData(NativeStructs.KEYBOARD_INPUT_DATA mid, System.Action<NativeStructs.KEYBDINPUT> onInputCallback)
+        void ConvertKeyboardInputData(NativeStructs.KEYBOARD_INPUT_DATA inputData, System.Action<NativeStructs.KEYBDINPUT> onInputCallback)
         {
             ushort scanCode = 0;
             ushort vkCode = 0;
             
             // Translate make code to virtual key code.
-            scanCode = (ushort)(mid.MakeCode & 0x7f);
-            if ((mid.Flags & (ushort)NativeEnums.KeyboardData.KEYBOARD_E0) != 0)
+            scanCode = (ushort)(inputData.MakeCode & 0x7f);
+            if ((inputData.Flags & (ushort)NativeEnums.KeyboardData.KEYBOARD_E0) != 0)
             {
                 scanCode |= 0xe000;
             }
 
-            if ((mid.Flags & (ushort)NativeEnums.KeyboardData.KEYBOARD_E1) != 0)
+            if ((inputData.Flags & (ushort)NativeEnums.KeyboardData.KEYBOARD_E1) != 0)
             {
                 scanCode |= 0xe100;
             }
@@ -173,10 +173,10 @@ namespace Rentalor.UI.Devices.Keyboards
                 wScan = (NativeEnums.ScanCodeShort)(scanCode & 0x7f),
                 dwFlags = 0,
                 time = 0,
-                dwExtraInfo = new System.UIntPtr(mid.ExtraInformation)
+                dwExtraInfo = new System.UIntPtr(inputData.ExtraInformation)
             };
 
-            if ((mid.Flags & (ushort)NativeEnums.KeyboardData.KEYBOARD_BREAK) != 0)
+            if ((inputData.Flags & (ushort)NativeEnums.KeyboardData.KEYBOARD_BREAK) != 0)
             {
                 input.dwFlags |= NativeEnums.KEYEVENTF.KEYUP;
             }
@@ -193,7 +193,7 @@ namespace Rentalor.UI.Devices.Keyboards
             // The B_E1 flag is used when device sends 2 keydown or 2 keyup events.
             // The event we synthesized should be the key-down one.
             // Now generate the second one.
-            if ((mid.Flags & (ushort)NativeEnums.KeyboardData.KEYBOARD_E1) != 0)
+            if ((inputData.Flags & (ushort)NativeEnums.KeyboardData.KEYBOARD_E1) != 0)
             {
                 // Synthesize a key-up event
                 input.dwFlags |= NativeEnums.KEYEVENTF.KEYUP;
