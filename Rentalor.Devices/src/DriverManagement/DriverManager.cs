@@ -34,7 +34,6 @@ namespace Rentalor.Devices.DriverManagement
             // result.
             var tempLogFile = Path.GetTempFileName();
             var processStartInfo = new ProcessStartInfo();
-            processStartInfo = new ProcessStartInfo();
             processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             processStartInfo.CreateNoWindow = true;
             // The tool path is relative, so it resolves against the current directory, not the
@@ -100,7 +99,6 @@ namespace Rentalor.Devices.DriverManagement
 
             var tempLogFile = Path.GetTempFileName();
             var processStartInfo = new ProcessStartInfo();
-            processStartInfo = new ProcessStartInfo();
             processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             processStartInfo.CreateNoWindow = true;
             processStartInfo.UseShellExecute = true;

@@ -10,8 +10,8 @@ namespace Rentalor.Devices.Native
         /// <summary>
         /// Driver interface GUIDs for the Rentalor virtual mouse and keyboard.
         /// </summary>
-        public static readonly Guid DevInterfacePimou = new Guid(1026261667, (short)2762, (short)19971, (byte)174, (byte)123, (byte)95, (byte)147, (byte)151, (byte)62, (byte)195, (byte)209);
-        public static readonly Guid DevInterfacePikbd = new Guid(1628719001u, (ushort)36628, (ushort)20195, (byte)189, (byte)32, (byte)252, (byte)240, (byte)231, (byte)151, (byte)124, (byte)76);
+        public static readonly Guid DevInterfacePimou = new Guid(1026261667, 2762, 19971, 174, 123, 95, 147, 151, 62, 195, 209);
+        public static readonly Guid DevInterfacePikbd = new Guid(1628719001u, 36628, 20195, 189, 32, 252, 240, 231, 151, 124, 76);
 
         /// <summary>
         /// Standard setup class GUIDs for mice and keyboards.

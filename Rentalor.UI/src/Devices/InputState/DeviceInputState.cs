@@ -127,7 +127,7 @@ namespace Rentalor.UI.Devices.InputState
         {
             byte[] ks = this.InputState.KeyState;
             // Only the low byte of the virtual key is used as the index into the packed state.
-            byte key = (byte)(short)data.wVk;
+            byte key = (byte)data.wVk;
 
             // A key is toggled by pressing and releasing it; a press is any event without KEYUP,
             // an extended key's included.
@@ -151,13 +151,13 @@ namespace Rentalor.UI.Devices.InputState
         public bool IsKeyToggled(NativeEnums.VirtualKey key)
         {
             byte[] ks = this.InputState.KeyState;
-            return IS_KEY_TOGGLED(ks, (byte)(short)key);
+            return IS_KEY_TOGGLED(ks, (byte)key);
         }
 
         public bool IsKeyDown(NativeEnums.VirtualKey key)
         {
             byte[] ks = this.InputState.KeyState;
-            return IS_KEY_DOWN(ks, (byte)(short)key);
+            return IS_KEY_DOWN(ks, (byte)key);
         }
 
         byte GET_KS_BYTE(byte vk) {

@@ -60,9 +60,7 @@ namespace Rentalor.UI.Devices.Mice
 				catch (ObjectDisposedException)
 				{
 				}
-				return;
 			}, null, reportTimeout, Timeout.Infinite);
-			return;
 		}
 
 		private Mouse Mouse { get; set; }
@@ -82,14 +80,12 @@ namespace Rentalor.UI.Devices.Mice
 				Mouse.CursorPosition = GetUpdatedCursorPos(input);
 				Mouse.DeviceInputState.UpdateWithInputData(input);
 				MouseSynthesizer.SynthesizeInput(input);
-				return;
 			});
 
 			Stopwatch.Stop();
 			// The elapsed time is in whole milliseconds, so processing that takes under 1 ms
 			// records 0.
 			ProcessingDelayStatistics.Push(Stopwatch.ElapsedMilliseconds);
-			return;
 		}
 
 		private void ConvertMouseInputData(NativeStructs.MOUSE_INPUT_DATA mid, Action<NativeStructs.MOUSEINPUT> onInputCallback)
@@ -208,8 +204,6 @@ namespace Rentalor.UI.Devices.Mice
 			{
 				onInputCallback(pmi);
 			}
-
-			return;
 		}
 
 		/// <summary>
