@@ -55,7 +55,7 @@ namespace Rentalor.UI.ViewModels
         {
             // In theory we should also hide the notification once the user opens the settings dialog, but it's good to
             // remind them that the update hasn't been applied yet.
-            ((((IViewAware)this).GetView() as NotifyIconView).SystemTrayIcon.Content as Hardcodet.Wpf.TaskbarNotification.TaskbarIcon)
+            ((GetView() as NotifyIconView).SystemTrayIcon.Content as Hardcodet.Wpf.TaskbarNotification.TaskbarIcon)
                 .ShowBalloonTip(Properties.Resources.BalloonNewVersionInstalled, Properties.Resources.BalloonRestartToApply, Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Info);
         }
     }
